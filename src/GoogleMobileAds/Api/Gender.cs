@@ -1,0 +1,10 @@
+namespace GoogleMobileAds.Api {
+    /// <summary>
+    /// Unknown is zero, so it is the default value.
+    /// </summary>
+    public enum Gender {
+        Unknown = 0,
+        Male = 1,
+        Female = 2
+    }
+}

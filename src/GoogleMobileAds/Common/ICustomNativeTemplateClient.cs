@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace GoogleMobileAds.Common {
+    /// <summary>
+    /// Text and image lookups take keys like those from GetAvailableAssetNames.
+    /// </summary>
+    public interface ICustomNativeTemplateClient {
+        string GetTemplateId();
+
+        byte[] GetImageByteArray(string key);
+
+        List<string> GetAvailableAssetNames();
+
+        string GetText(string key);
+
+        void PerformClick(string assetName);
+
+        void RecordImpression();
+    }
+}
