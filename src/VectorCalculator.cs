@@ -56,8 +56,8 @@ public class VectorCalculator : MonoBehaviour
         secondSelectedVectorName.text = "Empty";
         secondSelectedVectorColor.color = Color.white;
 
-        // Text that float.Parse may reject, since it ends in "f"; an empty field is read as 0.
-        ScalarInputField.text = "0.0f";
+        // Starts at zero, as an empty field is read.
+        ScalarInputField.text = "0";
 
         gameObject.SetActive(true);
     }
