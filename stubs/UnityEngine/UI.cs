@@ -59,42 +59,26 @@ namespace UnityEngine.UI
     /// <summary>
     /// A new value raises onValueChanged with it.
     /// </summary>
-    public class Dropdown : MonoBehaviour
+    public class ValueControl<T> : MonoBehaviour
     {
-        int current;
-        public UnityEvent<int> onValueChanged = new UnityEvent<int>();
+        T current;
+        public UnityEvent<T> onValueChanged = new UnityEvent<T>();
 
-        public int value
+        public T value
         {
             get => current;
             set
             {
-                if (current == value) return;
+                if (EqualityComparer<T>.Default.Equals(current, value)) return;
                 current = value;
                 onValueChanged.Invoke(value);
             }
         }
     }
 
-    /// <summary>
-    /// A new value raises onValueChanged with it.
-    /// </summary>
-    public class Slider : MonoBehaviour
-    {
-        float current;
-        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+    public class Dropdown : ValueControl<int> { }
 
-        public float value
-        {
-            get => current;
-            set
-            {
-                if (current == value) return;
-                current = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-    }
+    public class Slider : ValueControl<float> { }
 
     public class ScrollRect : MonoBehaviour
     {
