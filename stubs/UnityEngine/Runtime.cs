@@ -48,7 +48,6 @@ namespace UnityEngine
         /// </summary>
         public static void Unload()
         {
-            EndOfFrame();
             coroutines.Clear();
             GameObject.all.Clear();
         }
