@@ -79,7 +79,7 @@ namespace UnityEngine
             get
             {
                 NV right = NV.Transform(NV.UnitX, q), up = NV.Transform(NV.UnitY, q), forward = NV.Transform(NV.UnitZ, q);
-                float x = MathF.Asin(Math.Clamp(-forward.Y, -1f, 1f));
+                float x = MathF.Atan2(-forward.Y, MathF.Sqrt(forward.X * forward.X + forward.Z * forward.Z));
                 bool pole = MathF.Abs(forward.Y) > 0.9999f;
                 float y = pole ? MathF.Atan2(-right.Z, right.X) : MathF.Atan2(forward.X, forward.Z);
                 float z = pole ? 0f : MathF.Atan2(right.Y, up.Y);
