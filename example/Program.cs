@@ -70,7 +70,7 @@ public static class Host
 
     static void Each(string method)
     {
-        foreach (var script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+        foreach (var script in Scripts())
         {
             Logged(() => script.GetType().GetMethod(method, All)?.Invoke(script, null));
         }
