@@ -24,8 +24,10 @@ public class AddVectorWindow : MonoBehaviour {
     }
 
     public void Confirm() {
-        var vectValue = new Vector3(ReadValue(xValueInputField), ReadValue(yValueInputField), ReadValue(zValueInputField));
-        VisualVector.CreateNewVector(vectNameInputField.text, vectValue,
+        float x, y, z;
+        if (!ReadValue(xValueInputField, out x) || !ReadValue(yValueInputField, out y) || !ReadValue(zValueInputField, out z)) return;
+
+        VisualVector.CreateNewVector(vectNameInputField.text, new Vector3(x, y, z),
             new Color(Random.Range(0f, 1f), Random.Range(0f, 1f), Random.Range(0f, 1f)));
         ProgramManager.Instance.vectorCount++;
 
@@ -37,8 +39,10 @@ public class AddVectorWindow : MonoBehaviour {
         this.gameObject.SetActive(false);
     }
 
-    // An empty field is read as 0, as the calculator reads its scalar.
-    private float ReadValue(InputField field) {
-        return field.text != string.Empty ? float.Parse(field.text) : 0f;
+    // An empty field is read as 0, as the calculator reads its scalar; other text that is not a
+    // number leaves the window open.
+    private bool ReadValue(InputField field, out float value) {
+        value = 0f;
+        return field.text == string.Empty || float.TryParse(field.text, out value);
     }
 }

@@ -156,7 +156,8 @@ public class ProgramManager : MonoBehaviour
             int startIndex = www.text.IndexOf(currentVersion);
             int currentLine = www.text.IndexOf(openHtmlTxt);
             // Example: marker start 100, marker length 80, end marker at 185 gives Substring(180,
-            // 5). If either marker is missing, IndexOf returns -1 and the computed range is off.
+            // 5). A page without both markers, in that order, has no version to compare.
+            if (startIndex < 0 || currentLine < startIndex + currentVersion.Length) yield break;
             string v = www.text.Substring(startIndex + currentVersion.Length, currentLine - (startIndex + currentVersion.Length));
 
             //앱 버전 비교, 팝업 호출
@@ -379,11 +380,10 @@ public class ProgramManager : MonoBehaviour
 
             var currDist = Vector3.Distance(touch0.position, touch1.position);
 
-            // Shrinking the gap lowers size or field of view, which magnifies the view; the inline
-            // zoom labels are reversed.
-            if (prevDist > currDist)
+            // Spreading the fingers lowers size or field of view, which magnifies the view.
+            if (prevDist < currDist)
             {
-                //줌 아웃
+                //줌 인
                 if (mainCamera.orthographic)
                 {
                     // Checked before the step, so the value can end up to one step past either
@@ -397,9 +397,9 @@ public class ProgramManager : MonoBehaviour
                         mainCamera.fieldOfView -= 1;
                 }
             }
-            else if (prevDist < currDist)
+            else if (prevDist > currDist)
             {
-                //줌 인
+                //줌 아웃
                 if (mainCamera.orthographic)
                 {
                     if (mainCamera.orthographicSize < maxCamZoomOut)

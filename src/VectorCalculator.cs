@@ -167,8 +167,13 @@ public class VectorCalculator : MonoBehaviour
             return;
         }
 
-        // float.Parse uses the current culture and throws on text it cannot read.
-        float scalar = ScalarInputField.text != string.Empty ? float.Parse(ScalarInputField.text) : 0f;
+        // float.TryParse uses the current culture; an empty field is read as 0.
+        float scalar = 0f;
+        if (ScalarInputField.text != string.Empty && !float.TryParse(ScalarInputField.text, out scalar))
+        {
+            OpenPopupText("Error\nScalar is not a number!");
+            return;
+        }
         var newVector = VisualVector.CreateNewVector(string.Format("{0}*{1}", firstSelectedVector.VectorName, scalar.ToString()),
             firstSelectedVector.VectorValue * scalar,
             new Color(Random.Range(0f, 1f), Random.Range(0f, 1f), Random.Range(0f, 1f)));
@@ -182,7 +187,12 @@ public class VectorCalculator : MonoBehaviour
             return;
         }
 
-        float scalar = ScalarInputField.text != string.Empty ? float.Parse(ScalarInputField.text) : 0f;
+        float scalar = 0f;
+        if (ScalarInputField.text != string.Empty && !float.TryParse(ScalarInputField.text, out scalar))
+        {
+            OpenPopupText("Error\nScalar is not a number!");
+            return;
+        }
         // Only exact zero is refused; very small scalars still divide.
         if (scalar == 0)
         {

@@ -122,15 +122,20 @@ public class VectorInfoPopup : MonoBehaviour {
     }
 
     public void EditVectorValue() {
+        // float.TryParse uses the current culture. On empty or non-numeric text nothing changes and
+        // the editor stays open.
+        float x, y, z;
+        if (!float.TryParse(xValueEditInputField.text, out x) || !float.TryParse(yValueEditInputField.text, out y)
+            || !float.TryParse(zValueEditInputField.text, out z)) return;
+
         xPosField.text = xValueEditInputField.text;
         yPosField.text = yValueEditInputField.text;
         zPosField.text = zValueEditInputField.text;
 
-        // VectorValue is a field, so its components can be set in place. float.Parse uses the
-        // current culture and throws on empty or non-numeric text.
-        targetVector.VectorValue.x = float.Parse(xPosField.text);
-        targetVector.VectorValue.y = float.Parse(yPosField.text);
-        targetVector.VectorValue.z = float.Parse(zPosField.text);
+        // VectorValue is a field, so its components can be set in place.
+        targetVector.VectorValue.x = x;
+        targetVector.VectorValue.y = y;
+        targetVector.VectorValue.z = z;
         vectorLength.text = targetVector.VectorValue.magnitude.ToString();
 
         // Redraws only after all three components are set.

@@ -141,6 +141,11 @@ public class JobTests
             "VectorInfoPopup.zValueEditInputField = 2", "VectorInfoPopup.EditVectorValue");
         Near(new Vector3(0f, 0f, 1f), LastVector.transform.forward);
         Assert.Equal("2", Shown(Info, "vectorLength"));
+        Do("VectorInfoPopup.OpenVectorValueEditor", "VectorInfoPopup.xValueEditInputField = 1", "VectorInfoPopup.yValueEditInputField = abc",
+            "VectorInfoPopup.EditVectorValue");
+        Near(new Vector3(0f, 0f, 2f), LastVector.VectorValue);
+        Assert.Equal("0", Shown(Info, "yPosField"));
+        Assert.True(Host.Get<GameObject>(Info, "vectorValueEditWindowObj").activeInHierarchy);
 
         var before = LastVector.VectorColor;
         Do("VectorInfoPopup.OpenVectorColorEditor", "VectorInfoPopup.rSlider = 1", "VectorInfoPopup.gSlider = 0", "VectorInfoPopup.bSlider = 0.5");
@@ -260,13 +265,13 @@ public class JobTests
     [Fact]
     public void PinchZoomStepsEachFrameAndStopsAtItsLimits()
     {
-        Do("touch Began 400 900 Began 600 900", "touch Moved 300 900 Moved 700 900", "touch Stationary 300 900 Stationary 700 900");
+        Do("touch Began 300 900 Began 700 900", "touch Moved 400 900 Moved 600 900", "touch Stationary 400 900 Stationary 600 900");
         Assert.Equal(62f, Camera.main.fieldOfView);
-        for (int i = 0; i < 50; i++) Do("touch Stationary 300 900 Stationary 700 900");
+        for (int i = 0; i < 50; i++) Do("touch Stationary 400 900 Stationary 600 900");
         Assert.Equal(100f, Camera.main.fieldOfView);
 
-        Do("ProgramManager.ChangeProjectionMode", "touch Began 300 900 Began 700 900");
-        for (int i = 0; i < 70; i++) Do("touch Moved 400 900 Moved 600 900");
+        Do("ProgramManager.ChangeProjectionMode", "touch Began 400 900 Began 600 900");
+        for (int i = 0; i < 70; i++) Do("touch Moved 300 900 Moved 700 900");
         Assert.InRange(Camera.main.orthographicSize, 3.79f, 4f);
     }
 
