@@ -150,15 +150,15 @@ public class ProgramManager : MonoBehaviour
         if (www.error == null)
         {
             //구글 플레이 스토어 버전 확인
-            string currentVersion = "<div class=\"BgcNfc\">Current Version</div><span class=\"htlgb\"><div><span class=\"htlgb\">";
-            string openHtmlTxt = "</span></div></span></div><div class=\"hAyfc\"><div class=\"BgcNfc\">Requires Android";
+            string startMarker = "<div class=\"BgcNfc\">Current Version</div><span class=\"htlgb\"><div><span class=\"htlgb\">";
+            string endMarker = "</span></div></span></div><div class=\"hAyfc\"><div class=\"BgcNfc\">Requires Android";
 
-            int startIndex = www.text.IndexOf(currentVersion);
-            int currentLine = www.text.IndexOf(openHtmlTxt);
+            int startIndex = www.text.IndexOf(startMarker);
+            int endIndex = www.text.IndexOf(endMarker);
             // Example: marker start 100, marker length 80, end marker at 185 gives Substring(180,
             // 5). A page without both markers, in that order, has no version to compare.
-            if (startIndex < 0 || currentLine < startIndex + currentVersion.Length) yield break;
-            string v = www.text.Substring(startIndex + currentVersion.Length, currentLine - (startIndex + currentVersion.Length));
+            if (startIndex < 0 || endIndex < startIndex + startMarker.Length) yield break;
+            string v = www.text.Substring(startIndex + startMarker.Length, endIndex - (startIndex + startMarker.Length));
 
             //앱 버전 비교, 팝업 호출
             Debug.Log(v + "/" + Application.version);
