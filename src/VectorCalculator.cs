@@ -8,11 +8,9 @@ using UnityEngine.UI;
 /// </summary>
 public class VectorCalculator : MonoBehaviour
 {
-    // [Calculator UI]
     [Header("Calculator UI")]
     [SerializeField] private Dropdown calculationTypeDropdown;
 
-    // [Operand]
     [Header("Operand")]
     [SerializeField] private Text firstSelectedVectorName;
     [SerializeField] private Image firstSelectedVectorColor;
@@ -22,26 +20,21 @@ public class VectorCalculator : MonoBehaviour
     private VisualVector secondSelectedVector;
     [SerializeField] private InputField ScalarInputField;
 
-    // [Vector Selector]
     [Header("Vector Selector")]
     [SerializeField] private GameObject vectorSelectorGroup;
     [SerializeField] ScrollRect vectSelectorView;
     [SerializeField] GameObject vectorSelectorItemPrefab;
     [SerializeField] List<VectorSelectorItem> vectorListItem = new List<VectorSelectorItem>();
 
-    // [1. Single Vector Calculation Group]
     [Header("Single Vector Calculation")]
     [SerializeField] private GameObject singleVectGroup;
 
-    // [2. Vector Scalar Calculation Group]
     [Header("Vector Scalar Calculation")]
     [SerializeField] private GameObject vectScalarGroup;
 
-    // [3. Vector 2 Vector Calculation Group]
     [Header("Vector 2 Vector Calculation")]
     [SerializeField] private GameObject vect2VectGroup;
 
-    // [Popup Text Group]
     [Header("Popup Text")]
     [SerializeField] private GameObject popupTextGroup;
     [SerializeField] private Text popupTextContents;
