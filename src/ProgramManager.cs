@@ -212,9 +212,9 @@ public class ProgramManager : MonoBehaviour
         vectorListWindow.Open(VectorList);
     }
 
-    public void CloseVectorListWindow(bool isCompleateClose)
+    public void CloseVectorListWindow(bool isCompleteClose)
     {
-        vectorListWindow.Close(isCompleateClose);
+        vectorListWindow.Close(isCompleteClose);
     }
 
     public void OpenAddVectorWindow()

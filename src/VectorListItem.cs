@@ -18,7 +18,7 @@ public class VectorListItem : MonoBehaviour {
     }
 
     /// <summary>
-    /// Passing true also sets ProgramState back to Normal.
+    /// Closing the list with true also sets ProgramState back to Normal.
     /// </summary>
     public void OpenVectorInfo() {
         ProgramManager.Instance.OpenVectorInfoPopup(targetVector);
